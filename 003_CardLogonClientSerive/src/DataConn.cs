@@ -23,7 +23,7 @@ namespace CardLogonClientSerive
         /// <summary>
         /// The database lives in a Data folder under the service's base directory.
         /// </summary>
-        private string DBFileName = AppDomain.CurrentDomain.BaseDirectory + "Data\\CardLogonData.db";
+        private string DBFileName = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data\\CardLogonData.db");
 
         /// <summary>
         /// Static, so commands from every DataConn instance are serialized, although each instance
@@ -65,6 +65,17 @@ namespace CardLogonClientSerive
         /// </summary>
         public void TryUpdate()
         {
+            using (System.IO.Stream s = typeof(DataConn).Assembly.GetManifestResourceStream("CardLogonData.sql"))
+            using (System.IO.StreamReader r = new System.IO.StreamReader(s))
+            {
+                foreach (string statement in r.ReadToEnd().Split(';'))
+                {
+                    if (statement.Trim() != "")
+                    {
+                        ExecuteCMD(statement);
+                    }
+                }
+            }
         }
 
 

@@ -14,6 +14,8 @@ using System.IO;
 
 namespace CardLogonClientSerive
 {
+    delegate void OnFileChange(int mode, string filename);
+
     class FileMon
     {
         ManagementEventWatcher watcher = null;

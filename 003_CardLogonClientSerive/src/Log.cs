@@ -1,6 +1,6 @@
 /*
- * Logging entry point called throughout the service; both Add overloads have empty bodies, so
- * logged text goes nowhere.
+ * Logging entry point called throughout the service; both Add overloads hand on to lg.Add, which
+ * writes only when the service was started with the log argument.
  */
 using Microsoft.Win32;
 
@@ -12,10 +12,12 @@ namespace CardLogonClientSerive
 
         static public void Add(string strLog)
         {
+            lg.Add(strLog);
         }           
 
         static public void Add(byte[] Data)
         {
+            lg.Add(Data);
         }
 
         private static readonly object obj = new object();

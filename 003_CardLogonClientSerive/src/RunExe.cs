@@ -12,7 +12,7 @@ namespace CardLogonClientSerive
 {
     class RunExe
     {
-        public static string ExeFileName = AppDomain.CurrentDomain.BaseDirectory + "LockWin.exe";
+        public static string ExeFileName = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LockWin.exe");
 
         public static void CheckFile()
         {

@@ -105,6 +105,25 @@ namespace CardLogonClientSerive
             }
 
         }
+        public static int GetUMonValue()
+        {
+            RegistryKey rg = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
+
+            try
+            {
+                RegistryKey kg = rg.CreateSubKey(WinKey);
+                object t = kg.GetValue("UMon");
+                if (t == null)
+                {
+                    return 0;
+                }
+                return Convert.ToInt32(t);
+            }
+            catch
+            {
+                return 0;
+            }
+        }
         public static void GetValue(out int Edition,out int Method1, out int Method2)
         {
             RegistryKey rg = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);

@@ -11,7 +11,7 @@ namespace CardLogonClientSerive
         private SQLiteConnection conn;
         static private object objforlock = new object();
 
-        private string DBFileName = AppDomain.CurrentDomain.BaseDirectory + @"Data\CardLogonData.db";
+        private string DBFileName = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Data\CardLogonData.db");
 
         private bool connected = false;
 

@@ -26,7 +26,7 @@ namespace CardLogonClientSerive
         /// Static, so the constructor without a card number reuses whatever number an earlier Watch
         /// stored.
         /// </summary>
-        public static string CurrentCardNo;
+        public static string CurrentCardNo = "";
         int Edition;
         int M1 = 0;
         int M2 = 0;

@@ -7,10 +7,15 @@ namespace CardLogonClientSerive
        public static void Add(string strLog)
        {
            if (!NeedAddLog) return;
+           lock (obj)
+           {
+               System.IO.File.AppendAllText(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "log.txt"), System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss ") + strLog + System.Environment.NewLine);
+           }
        }
        public static void Add(byte[] Data)
        {
            if (!NeedAddLog) return;
+           Add(Data == null ? "null" : System.BitConverter.ToString(Data).Replace("-", ""));
        }
 
     }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using MIREVIK.CardLogon.CardManage;
+using CardLogonClientSerive;
 
 namespace MIREVIK.CardLogon.CPUCard
 {

@@ -215,7 +215,7 @@ namespace MIREVIK.CardLogon.CardManage
                 Microsoft.Win32.RegistryKey key = non.CreateSubKey(SoftKey);
                 object GetData = key.GetValue(CardNo);
                 if (GetData == null) return null;
-                return null;
+                return (byte[])GetData;
             }
             catch 
             {

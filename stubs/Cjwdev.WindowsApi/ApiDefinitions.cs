@@ -1,0 +1,58 @@
+/*
+ * Stand-in for the third-party Cjwdev.WindowsApi library, which no registry serves: only the
+ * ApiDefinitions members that RunExe calls. There is no user token to take here, so
+ * CreateProcessAsUser starts the program in this session, passing the command line after the
+ * program name as its arguments.
+ */
+using System;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+
+namespace Cjwdev.WindowsApi
+{
+    public class ApiDefinitions
+    {
+        public struct STARTUPINFO
+        {
+            public uint cb;
+        }
+
+        public struct PROCESS_INFORMATION
+        {
+            public IntPtr hProcess;
+            public int dwProcessId;
+        }
+
+        [DllImport("Kernel32.dll")]
+        public static extern uint WTSGetActiveConsoleSessionId();
+
+        public static bool WTSQueryUserToken(uint SessionId, ref IntPtr phToken)
+        {
+            phToken = IntPtr.Zero;
+            return true;
+        }
+
+        public static bool CreateProcessAsUser(IntPtr hToken, string lpApplicationName, string lpCommandLine, IntPtr lpProcessAttributes, IntPtr lpThreadAttributes, bool bInheritHandles, uint dwCreationFlags, IntPtr lpEnvironment, string lpCurrentDirectory, ref STARTUPINFO lpStartupInfo, out PROCESS_INFORMATION lpProcessInformation)
+        {
+            lpProcessInformation = new PROCESS_INFORMATION();
+            string args = (lpCommandLine ?? "").Trim();
+            int space = args.IndexOf(' ');
+            args = space < 0 ? "" : args.Substring(space + 1);
+            try
+            {
+                Process p = Process.Start(new ProcessStartInfo(lpApplicationName, args) { UseShellExecute = false, WorkingDirectory = lpCurrentDirectory ?? "" });
+                lpProcessInformation.dwProcessId = p.Id;
+                return true;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        public static bool CloseHandle(IntPtr hObject)
+        {
+            return true;
+        }
+    }
+}
