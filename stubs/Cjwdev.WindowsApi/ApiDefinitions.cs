@@ -6,7 +6,6 @@
  */
 using System;
 using System.Diagnostics;
-using System.Runtime.InteropServices;
 
 namespace Cjwdev.WindowsApi
 {
@@ -23,8 +22,11 @@ namespace Cjwdev.WindowsApi
             public int dwProcessId;
         }
 
-        [DllImport("Kernel32.dll")]
-        public static extern uint WTSGetActiveConsoleSessionId();
+        /// <summary>The one desk has one console session, session 1.</summary>
+        public static uint WTSGetActiveConsoleSessionId()
+        {
+            return 1;
+        }
 
         public static bool WTSQueryUserToken(uint SessionId, ref IntPtr phToken)
         {
