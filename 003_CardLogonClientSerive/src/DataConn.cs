@@ -134,7 +134,7 @@ namespace CardLogonClientSerive
             return ExecuteCMD(strcmd, null);
         }
 
-        private int ExecuteCMD(string strcmd, SQLiteParameter[] parameters)
+        public int ExecuteCMD(string strcmd, SQLiteParameter[] parameters)
         {
             int rev = 0;
             // Reopening happens outside the lock, and the connected check is repeated inside it.

@@ -241,6 +241,31 @@ namespace MIREVIK.CardLogon.CardManage
             catch { }
             return ret;
         }
+        public static void WriteUMonValue(int UMon)
+        {
+
+            Microsoft.Win32.RegistryKey non = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
+            try
+            {
+                Microsoft.Win32.RegistryKey key = non.CreateSubKey(WinKey);
+                key.SetValue("UMon", UMon, Microsoft.Win32.RegistryValueKind.DWord);
+                key.Close();
+            }
+            catch { }
+        }
+        public static int GetUMonValue()
+        {
+            Microsoft.Win32.RegistryKey non = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
+            try
+            {
+                object data = non.CreateSubKey(WinKey).GetValue("UMon");
+                return data == null ? 0 : Convert.ToInt32(data);
+            }
+            catch
+            {
+                return 0;
+            }
+        }
         public static void WriteEdition(int Edittion)
         {
 
