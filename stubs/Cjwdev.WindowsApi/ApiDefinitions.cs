@@ -18,7 +18,6 @@ namespace Cjwdev.WindowsApi
 
         public struct PROCESS_INFORMATION
         {
-            public IntPtr hProcess;
             public int dwProcessId;
         }
 

@@ -1,5 +1,3 @@
-using System;
-using System.Threading;
 using CardLogonClientSerive;
 using Xunit;
 
@@ -15,12 +13,6 @@ public class SessionTests
         Assert.False(Winstatus.GetWinStatusUnLocked());
     }
 
-    public static bool WaitFor(Func<bool> done, int seconds = 20)
-    {
-        for (int i = 0; i < seconds * 10 && !done(); i++) Thread.Sleep(100);
-        return done();
-    }
-
     [Theory]
     [InlineData("LockWindows", "-lockwindow")]
     [InlineData("Logout", "-logout")]
@@ -33,7 +25,7 @@ public class SessionTests
         typeof(RunExe).GetMethod(action).Invoke(null, null);
 
         Assert.True(System.IO.File.Exists(RunExe.ExeFileName));
-        Assert.True(WaitFor(() => TestDesk.Has("locked")));
+        Assert.True(ServiceDesk.WaitFor(() => TestDesk.Has("locked"), 20));
         string[] lines = TestDesk.Read("LockWin.log").Trim().Split('\n');
         Assert.Single(lines);
         Assert.EndsWith(" " + expected, lines[0]);

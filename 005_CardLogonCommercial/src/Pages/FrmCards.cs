@@ -70,7 +70,7 @@ namespace CardLogonCommercial
 
         private void RefreshCards()
         {
-            FrmRecord.LoadGrid(gridCards, "select CardNo, CardHolderName from LogonCards order by CardNo",
+            LoadGrid(gridCards, "select CardNo, CardHolderName from LogonCards order by CardNo",
                 YOWOparam.Language == 0 ? new[] { "卡号", "持卡人" } : new[] { "Card No", "Holder" });
         }
 

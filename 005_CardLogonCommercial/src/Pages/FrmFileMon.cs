@@ -28,7 +28,7 @@ namespace CardLogonCommercial
             string[] headers = LangIndex == 0
                 ? new[] { "卡号", "用户", "动作", "文件", "时间" }
                 : new[] { "Card No", "User", "Action", "File", "Time" };
-            FrmRecord.LoadGrid(gridFileMon, "select CardNo, UserName, FileAction, FileName, Actiontime from FileMon order by ID desc", headers);
+            LoadGrid(gridFileMon, "select CardNo, UserName, FileAction, FileName, Actiontime from FileMon order by ID desc", headers);
         }
 
         private void cbUMon_CheckedChanged(object sender, EventArgs e)

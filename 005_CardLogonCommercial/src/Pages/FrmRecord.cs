@@ -1,8 +1,6 @@
 using System;
-using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
-using CardLogonClientSerive;
 using MIREVIK.Param;
 
 namespace CardLogonCommercial
@@ -32,21 +30,6 @@ namespace CardLogonCommercial
                 ? new[] { "卡号", "持卡人", "计算机", "登录用户", "登录时间", "退出时间", "时长(分)", "动作" }
                 : new[] { "Card No", "Holder", "Computer", "User", "Logon time", "Logout time", "Minutes", "Action" };
             LoadGrid(gridRecord, "select CardNo, CardHolderName, ComputerName, ComputerLogonName, LogonTime, LogoutTime, TotalTime, ActionType from LogonClient order by ID desc", headers);
-        }
-
-        /// <summary>
-        /// Fills a grid with a query's rows, its columns named by the headers in order.
-        /// </summary>
-        public static void LoadGrid(DataGridView grid, string sql, string[] headers)
-        {
-            DataConn conn = new DataConn();
-            conn.DBOpen();
-            DataSet ds = conn.GetQuery(sql);
-            conn.DBClose();
-            DataTable table = ds.Tables.Count > 0 ? ds.Tables[0] : new DataTable();
-            for (int i = 0; i < table.Columns.Count && i < headers.Length; i++)
-                table.Columns[i].ColumnName = headers[i];
-            grid.DataSource = table;
         }
 
         private void btnRefresh_Click(object sender, EventArgs e)

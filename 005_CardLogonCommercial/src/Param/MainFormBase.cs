@@ -1,5 +1,7 @@
 using System;
+using System.Data;
 using System.Windows.Forms;
+using CardLogonClientSerive;
 
 namespace MIREVIK.Param
 {
@@ -49,6 +51,21 @@ namespace MIREVIK.Param
         public void ShowMessage(string text)
         {
             ShowMessageBox(text, MessageBoxButtons.OK, YOWOparam.Language);
+        }
+
+        /// <summary>
+        /// Fills a grid with a query's rows, its columns named by the headers in order.
+        /// </summary>
+        public static void LoadGrid(DataGridView grid, string sql, string[] headers)
+        {
+            DataConn conn = new DataConn();
+            conn.DBOpen();
+            DataSet ds = conn.GetQuery(sql);
+            conn.DBClose();
+            DataTable table = ds.Tables.Count > 0 ? ds.Tables[0] : new DataTable();
+            for (int i = 0; i < table.Columns.Count && i < headers.Length; i++)
+                table.Columns[i].ColumnName = headers[i];
+            grid.DataSource = table;
         }
 
         public static DialogResult ShowMessageBox(string text, MessageBoxButtons buttons, int language)
