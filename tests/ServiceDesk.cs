@@ -1,8 +1,9 @@
-// What the service tests share: a sign-in as the credential provider records it, the test database
+// What the service tests share: a sign-in through the credential provider's stand-in, the test database
 // beside the tests (laid by the build from the schema), and waiting for the service's own timers.
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using Microsoft.Win32;
@@ -28,18 +29,21 @@ static class ServiceDesk
             Rows("delete from " + table);
     }
 
+    /// <summary>Lets the service that the test started poll once, then signs in from another process,
+    /// the credential provider's stand-in that the build lays in bin/.</summary>
     public static void SignIn(string cardNo, string userName)
     {
-        RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default).CreateSubKey(@"Software\MIREVIK\WinLogon\Record");
-        key.SetValue("CardNo", cardNo);
-        key.SetValue("UserName", userName);
-        key.SetValue("Result", "0");
-        key.SetValue("DateTime", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
-        key.Close();
+        Thread.Sleep(4000);
+        var start = new ProcessStartInfo(Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../bin/CredProvider.exe")), cardNo + " " + userName) { UseShellExecute = false };
+        using (Process credProvider = Process.Start(start))
+            credProvider.WaitForExit();
     }
 
-    public static object RecordValue(string name) =>
-        RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default).CreateSubKey(@"Software\MIREVIK\WinLogon\Record").GetValue(name);
+    public static object RecordValue(string name)
+    {
+        using (RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Default).CreateSubKey(@"Software\MIREVIK\WinLogon\Record"))
+            return key.GetValue(name);
+    }
 
     public static List<object[]> Rows(string sql, params object[] values)
     {

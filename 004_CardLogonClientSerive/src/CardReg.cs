@@ -70,6 +70,7 @@ namespace CardLogonClientSerive
             {
                 RegistryKey kg = rg.CreateSubKey(SoftKey);
                 object t = kg.GetValue(ValueName);
+                kg.Close();
                 if (t == null)
                 {
                     return "";
@@ -91,6 +92,7 @@ namespace CardLogonClientSerive
                 RegistryKey kg = rg.CreateSubKey(CardKey);
                 lg.Add(String.Format("GetValue(CardNo)={0}", CardNo));
                 object t = kg.GetValue(CardNo);
+                kg.Close();
                 if (t == null)
                 {
                     return null;
@@ -150,6 +152,7 @@ namespace CardLogonClientSerive
                    Method1 = Convert.ToInt32(t2);
                }
                object t3 = kg.GetValue("CardLeave");
+               kg.Close();
                if (t3 == null)
                {
                    Method2 = 0;

@@ -230,7 +230,7 @@ namespace CardLogonClientSerive
         private void LockWin(int M)
         {
             lg.Add(string.Format("Lock Win={0}", M));
-            // 0 and unknown values do nothing, 1 locks the workstation, 2 and 3 both call
+            // 0 and unknown values do nothing, 1 locks the workstation, 2 calls Logout, 3 calls
             // ShutDown, and 4 calls ShutDownByWindow.
             switch (M)
             {
@@ -240,7 +240,7 @@ namespace CardLogonClientSerive
                     RunExe.LockWindows();
                     return;
                 case 2:
-                    RunExe.ShutDown();
+                    RunExe.Logout();
                     return;
                 case 3:
                     RunExe.ShutDown();

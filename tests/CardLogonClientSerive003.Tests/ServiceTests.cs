@@ -32,8 +32,8 @@ public class ServiceTests : IDisposable
         CardReg.WriteValue(0, 0, 2);
         TestDesk.PutCard(ServiceDesk.CpuCard);
         Lib.Card.WriteFile(new Lib.CardMem("8888", "alice", "pw", "dom"));
-        ServiceDesk.SignIn(ServiceDesk.CpuCard, "alice");
         service = new ReadRecordSave();
+        ServiceDesk.SignIn(ServiceDesk.CpuCard, "alice");
 
         Assert.True(ServiceDesk.WaitFor(() => ServiceDesk.Rows("select ID from LogonClient").Count == 2));
         Assert.Null(ServiceDesk.RecordValue("DateTime"));
@@ -56,8 +56,8 @@ public class ServiceTests : IDisposable
         CardMem mem = new CardMem("8888", "alice", "pw", "dom");
         ServiceDesk.FillNeverInHours(mem.ValidTime);
         ServiceDesk.Rows("insert into LogonCards (CardNo, CardHolderName, CardInfoByte) values (@p0, 'Bob', @p1)", ServiceDesk.M1Card, mem.ToBytes(ServiceDesk.M1Check));
-        ServiceDesk.SignIn(ServiceDesk.M1Card, "bob");
         service = new ReadRecordSave();
+        ServiceDesk.SignIn(ServiceDesk.M1Card, "bob");
 
         Assert.Equal("-shutdownwindow", ServiceDesk.LockAction());
         Assert.True(ServiceDesk.WaitFor(() => Hold("ActionType") == "15"));

@@ -26,8 +26,8 @@ public class ServiceTests : IDisposable
     [Fact]
     public void SignInBecomesARecordWithTheHoldersNameAndIsCleared()
     {
-        ServiceDesk.SignIn(ServiceDesk.CpuCard, "alice");
         service = new ReadRecordSave();
+        ServiceDesk.SignIn(ServiceDesk.CpuCard, "alice");
 
         Assert.True(ServiceDesk.WaitFor(() => ServiceDesk.RecordValue("DateTime") == null));
         var rows = ServiceDesk.Rows("select CardHolderName, ComputerLogonName, ActionType from LogonClient");
@@ -37,17 +37,17 @@ public class ServiceTests : IDisposable
     [Fact]
     public void CpuCardLeavingTheReaderRunsTheCardLeaveAction()
     {
-        CardReg.WriteValue(0, 0, 1);
+        CardReg.WriteValue(0, 0, 2);
         TestDesk.PutCard(ServiceDesk.CpuCard);
-        ServiceDesk.SignIn(ServiceDesk.CpuCard, "alice");
         service = new ReadRecordSave();
+        ServiceDesk.SignIn(ServiceDesk.CpuCard, "alice");
         Assert.True(ServiceDesk.WaitFor(() => ServiceDesk.Rows("select ID from LogonClient").Count == 1));
         Thread.Sleep(5000);
         Assert.False(TestDesk.Has("locked"));
 
         TestDesk.Remove("card");
-        Assert.Equal("-lockwindow", ServiceDesk.LockAction());
-        Assert.True(ServiceDesk.WaitFor(() => ServiceDesk.Rows("select ID from LogonClient where ActionType = 16 and CardNo = @p0", ServiceDesk.CpuCard).Count == 1));
+        Assert.Equal("-logout", ServiceDesk.LockAction());
+        Assert.True(ServiceDesk.WaitFor(() => ServiceDesk.Rows("select ID from LogonClient where ActionType = 17 and CardNo = @p0", ServiceDesk.CpuCard).Count == 1));
     }
 
     [Fact]
@@ -58,8 +58,8 @@ public class ServiceTests : IDisposable
         Lib.CardMem mem = new Lib.CardMem("8888", "alice", "pw", "dom");
         ServiceDesk.FillNeverInHours(mem.ValidTime);
         Lib.Card.WriteFile(mem);
-        ServiceDesk.SignIn(ServiceDesk.CpuCard, "alice");
         service = new ReadRecordSave();
+        ServiceDesk.SignIn(ServiceDesk.CpuCard, "alice");
 
         Assert.Equal("-shutdown", ServiceDesk.LockAction());
         Assert.True(ServiceDesk.WaitFor(() => ServiceDesk.Rows("select ID from LogonClient where ActionType = 14").Count == 1));
@@ -72,8 +72,8 @@ public class ServiceTests : IDisposable
         CardMem mem = new CardMem("8888", "alice", "pw", "dom");
         ServiceDesk.FillNeverInHours(mem.ValidTime);
         CardReg.WriteValue(ServiceDesk.M1Card, mem.ToBytes(ServiceDesk.M1Check));
-        ServiceDesk.SignIn(ServiceDesk.M1Card, "alice");
         service = new ReadRecordSave();
+        ServiceDesk.SignIn(ServiceDesk.M1Card, "alice");
 
         Assert.Equal("-lockwindow", ServiceDesk.LockAction());
         Assert.True(ServiceDesk.WaitFor(() => ServiceDesk.Rows("select ID from LogonClient where ActionType = 12").Count == 1));
