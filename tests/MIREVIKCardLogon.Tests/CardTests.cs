@@ -12,6 +12,8 @@ public class CardTests
         Assert.False(Card.WriteFile(new CardMem("key1", "alice", "secret", "office")));
 
         TestDesk.PutCard("0102030400000000");
+        TestDesk.Write("card.file", new string('\0', 8)); // a blank card
+        Assert.False(Card.ReadFile(ref mem, "key1"));
         Assert.True(Card.WriteFile(new CardMem("key1", "alice", "secret", "office")));
         Assert.True(Card.ReadFile(ref mem, "key1"));
         Assert.Equal(("alice", "secret", "office"), (mem.UserName, mem.Password, mem.Domain));
@@ -52,6 +54,8 @@ public class CardTests
     public void ReaderKeepsItsConfigKeyAndReadsThePurse()
     {
         Assert.True(Card.SetConfigKeyToReader("abc123"));
+        Assert.Equal("abc123", Card.GetConfigKeyFromReader());
+        Assert.False(Card.SetConfigKeyToReader("abcdefghi"));
         Assert.Equal("abc123", Card.GetConfigKeyFromReader());
 
         int balance = 0;

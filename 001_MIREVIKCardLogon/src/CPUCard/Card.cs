@@ -200,6 +200,8 @@ namespace MIREVIK.CardLogon.CPUCard
         public static bool SetConfigKeyToReader(string configkey)
         {
             byte[] buf = Encoding.Unicode.GetBytes(configkey);
+            // GetConfigKeyFromReader reads back the length byte and at most 16 bytes (8 characters).
+            if (buf.Length > 16) return false;
             byte[] wdr = new byte[1 + buf.Length];
             wdr[0] = (byte)buf.Length;
             Array.Copy(buf, 0, wdr, 1, buf.Length);
@@ -250,6 +252,8 @@ namespace MIREVIK.CardLogon.CPUCard
             if (RFIDReader.YW_EY5K_ReadUserFile(ReaderID, 0, 0, 4, ref retlen, headdata) <= 0)
                 return false;
             retlen = BitConverter.ToInt32(headdata, 0);
+            // A blank card's length holds no data.
+            if (retlen <= 4) return false;
             byte[] Data = new byte[retlen - 4];
             if (RFIDReader.YW_EY5K_ReadUserFile(ReaderID, 0, 4, retlen - 4, ref retlen, Data) <= 0)
                 return false;
@@ -269,7 +273,10 @@ namespace MIREVIK.CardLogon.CPUCard
             if (!OpenReader())
                 return false;
             if (!RequestCard(out sn))
+            {
+                CloseReader();
                 return false;
+            }
             CardMem mem = new CardMem("8888", "ZENLETEC", "zenletec", "zenletec");
             ret = WriteFile(mem);
             CloseReader();

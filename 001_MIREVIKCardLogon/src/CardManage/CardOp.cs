@@ -214,6 +214,7 @@ namespace MIREVIK.CardLogon.CardManage
 
                 Microsoft.Win32.RegistryKey key = non.CreateSubKey(SoftKey);
                 object GetData = key.GetValue(CardNo);
+                key.Close();
                 if (GetData == null) return null;
                 return (byte[])GetData;
             }
@@ -258,7 +259,9 @@ namespace MIREVIK.CardLogon.CardManage
             Microsoft.Win32.RegistryKey non = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
             try
             {
-                object data = non.CreateSubKey(WinKey).GetValue("UMon");
+                Microsoft.Win32.RegistryKey key = non.CreateSubKey(WinKey);
+                object data = key.GetValue("UMon");
+                key.Close();
                 return data == null ? 0 : Convert.ToInt32(data);
             }
             catch
@@ -266,8 +269,9 @@ namespace MIREVIK.CardLogon.CardManage
                 return 0;
             }
         }
-        public static void WriteEdition(int Edittion)
+        public static bool WriteEdition(int Edittion)
         {
+            bool ret = false;
 
             Microsoft.Win32.RegistryKey non = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
             try
@@ -275,10 +279,10 @@ namespace MIREVIK.CardLogon.CardManage
                 Microsoft.Win32.RegistryKey key = non.CreateSubKey(WinKey);
                 key.SetValue("Edition", Edittion, Microsoft.Win32.RegistryValueKind.DWord);
                 key.Close();
-                
+                ret = true;
             }
             catch { }
-            return ;
+            return ret;
 
         }
         public static void GetValue(out int Method1,out int Method2)
@@ -294,6 +298,7 @@ namespace MIREVIK.CardLogon.CardManage
                 else
                     Method1=Convert.ToInt32( data);
                 data = key.GetValue("CardLeave");
+                key.Close();
                 if (data == null)
                     Method2= 0;
                 else
