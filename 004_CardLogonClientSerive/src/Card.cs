@@ -216,6 +216,11 @@ namespace CardLogonClientSerive
         public static bool SetConfigKeyToReader(string configkey)
         {
             byte[] bt = Encoding.Unicode.GetBytes(configkey);
+            // GetConfigKeyFromReader reads back the length byte and at most 16 bytes (8 characters).
+            if (bt.Length > 16)
+            {
+                return false;
+            }
             byte[] btr = new byte[1 + bt.Length];
             btr[0] = (byte)bt.Length;
             Array.Copy(bt, 0, btr, 1, bt.Length);
@@ -361,6 +366,11 @@ namespace CardLogonClientSerive
             }
 
             actlen = (int)BitConverter.ToInt32(outbytes, 0);
+            // A blank card's length holds no data.
+            if (actlen <= 4)
+            {
+                return false;
+            }
             byte[] data = new byte[actlen - 4];
             if (RFIDReader.YW_EY5K_ReadUserFile(ReaderID, 0, 4, actlen - 4, ref actlen, data) <= 0)
             {

@@ -115,6 +115,7 @@ namespace CardLogonClientSerive
             {
                 RegistryKey kg = rg.CreateSubKey(WinKey);
                 object t = kg.GetValue("UMon");
+                kg.Close();
                 if (t == null)
                 {
                     return 0;

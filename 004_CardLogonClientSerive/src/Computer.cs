@@ -24,6 +24,15 @@ namespace CardLogonClientSerive
                     if (IPinfo.UnicastAddresses.Count > 0)
                     {
                         Ip = IPinfo.UnicastAddresses[0].Address.ToString();
+                        // The first IPv4 address is preferred, as Windows lists IPv6 addresses first.
+                        foreach (UnicastIPAddressInformation address in IPinfo.UnicastAddresses)
+                        {
+                            if (address.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
+                            {
+                                Ip = address.Address.ToString();
+                                break;
+                            }
+                        }
                         Mac = netCard.GetPhysicalAddress().ToString();
                         return new Tuple<string, string>(Ip,Mac);
                     }

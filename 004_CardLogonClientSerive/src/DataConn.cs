@@ -17,21 +17,24 @@ namespace CardLogonClientSerive
 
         public bool DBOpen()
         {
-            if (connected) return true;
-            string ConnectionString = String.Format("Data Source={0};Initial Catalog=sqlite;Integrated Security=True;Max Pool Size=10", DBFileName);
+            lock (objforlock)
+            {
+                if (connected) return true;
+                string ConnectionString = String.Format("Data Source={0};Initial Catalog=sqlite;Integrated Security=True;Max Pool Size=10", DBFileName);
 
-            try
-            {
-                conn = new SQLiteConnection(ConnectionString);
-                conn.Open();
-                connected = true;
+                try
+                {
+                    conn = new SQLiteConnection(ConnectionString);
+                    conn.Open();
+                    connected = true;
+                }
+                catch (Exception e)
+                {
+                    lg.Add(e.ToString());
+                    connected = false;
+                }
+                return connected;
             }
-            catch (Exception e)
-            {
-                lg.Add(e.ToString());
-                connected = false;
-            }
-            return connected;
         }
         public void DBClose()
         {
@@ -115,8 +118,9 @@ namespace CardLogonClientSerive
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        lg.Add(ex.ToString());
                         connected = false;
                         DBClose();
                     }

@@ -97,11 +97,16 @@ namespace CardLogonClientSerive
                 ApiDefinitions.STARTUPINFO sInfo = new ApiDefinitions.STARTUPINFO();
 
                 sInfo.cb = (uint)Marshal.SizeOf(sInfo);
-                ApiDefinitions.CreateProcessAsUser(hTokenDup, exe, Param, IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero, null, ref sInfo, out pInfo);
+                bool created = ApiDefinitions.CreateProcessAsUser(hTokenDup, exe, Param, IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero, null, ref sInfo, out pInfo);
                 if (hTokenDup != IntPtr.Zero)
                     ApiDefinitions.CloseHandle(hTokenDup);
+                if (created)
+                {
+                    ApiDefinitions.CloseHandle(pInfo.hProcess);
+                    ApiDefinitions.CloseHandle(pInfo.hThread);
+                }
 
-                lg.Add("执行完");
+                lg.Add(created ? "执行完" : "CreateProcessAsUser failed");
                 lg.Add(pInfo.ToString());
             }
             catch(Exception ept)

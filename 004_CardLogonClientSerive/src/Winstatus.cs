@@ -144,6 +144,9 @@ namespace CardLogonClientSerive
             WTSQuerySessionInformationW(System.IntPtr.Zero, active_session_id,
                 WTS_INFO_CLASS.WTSSessionInfoEx, ref value, ref bytesReturned);
 
+            // A failed query leaves no buffer: the session cannot be shown to be unlocked.
+            if (value == IntPtr.Zero)
+                return false;
             // The struct is copied out before the buffer is freed, because PtrToStructure reads
             // that native memory.
             Object wts_session_info_extended_object = Marshal.PtrToStructure(value, typeof(WTSINFOEXW));

@@ -16,8 +16,11 @@ namespace Cjwdev.WindowsApi
             public uint cb;
         }
 
+        /// <summary>No kernel handles exist here, so hProcess and hThread stay zero.</summary>
         public struct PROCESS_INFORMATION
         {
+            public IntPtr hProcess;
+            public IntPtr hThread;
             public int dwProcessId;
         }
 

@@ -25,6 +25,8 @@ public class CardTests
         CardMem mem = new CardMem(1);
         TestDesk.PutCard("0102030400000000");
         Assert.False(Card.ReadFileAlone(ref mem));
+        TestDesk.Write("card.file", new string('\0', 8)); // a blank card
+        Assert.False(Card.ReadFileAlone(ref mem));
 
         Lib.CardMem written = new Lib.CardMem("key1", "alice", "secret", "office");
         written.ValidTime[2, 1] = 0x08001130;
