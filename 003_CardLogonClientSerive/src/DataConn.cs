@@ -85,26 +85,29 @@ namespace CardLogonClientSerive
         /// <returns></returns>
         public bool DBOpen()
         {
-            // Calling it while already connected keeps the current connection.
-            if (connected)
+            lock (objforlock)
             {
-                return true;
+                // Calling it while already connected keeps the current connection.
+                if (connected)
+                {
+                    return true;
+                }
+                string str = $"Data Source={DBFileName};Initial Catalog=sqlite;Integrated Security=True;Max Pool Size=10";
+                try
+                {
+                    conn = new SQLiteConnection(str);
+                    conn.Open();
+                    connected = true;
+                }
+                catch (Exception ex)
+                {
+                    // An open failure is logged and reported as false, and the query helpers then
+                    // return 0, an empty string or null.
+                    Log.Add(ex.ToString());
+                    connected = false;
+                }
+                return connected;
             }
-            string str = $"Data Source={DBFileName};Initial Catalog=sqlite;Integrated Security=True;Max Pool Size=10";
-            try
-            {
-                conn = new SQLiteConnection(str);
-                conn.Open();
-                connected = true;
-            }
-            catch (Exception ex)
-            {
-                // An open failure is logged and reported as false, and the query helpers then
-                // return 0, an empty string or null.
-                Log.Add(ex.ToString());
-                connected = false;
-            }
-            return connected;
         }
 
         /// <summary>
@@ -137,7 +140,8 @@ namespace CardLogonClientSerive
         public int ExecuteCMD(string strcmd, SQLiteParameter[] parameters)
         {
             int rev = 0;
-            // Reopening happens outside the lock, and the connected check is repeated inside it.
+            // DBOpen takes the same lock, so a reopen never overlaps a command or an error
+            // handler; the connected check is repeated inside the lock.
             if (!connected)
             {
                 DBOpen();
@@ -184,10 +188,14 @@ namespace CardLogonClientSerive
         public DataSet GetQuery(string strcmd)
         {
             DataSet ds = new DataSet();
+            if (!connected)
+            {
+                DBOpen();
+            }
             lock (objforlock)
             {
-                // Unlike the other helpers, this one never reopens the connection and does not
-                // close it on error; a failure just gives an empty DataSet.
+                // Unlike the other helpers, this one does not close the connection on error; a
+                // failure is logged and gives an empty DataSet.
                 if (connected)
                 {
                     try
@@ -198,7 +206,10 @@ namespace CardLogonClientSerive
                             adapter.Fill(ds);
                         }
                     }
-                    catch { }
+                    catch (Exception ex)
+                    {
+                        Log.Add(ex.ToString());
+                    }
                 }
             }
            
@@ -243,8 +254,9 @@ namespace CardLogonClientSerive
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        Log.Add(ex.ToString());
                         connected = false;
                         DBClose();
                     }
@@ -274,17 +286,18 @@ namespace CardLogonClientSerive
                     {
                         using (SQLiteCommand command = new SQLiteCommand(strsql, conn))
                         {
-                            // Any scalar that cannot be read or converted to int makes this return
-                            // 0, and the catch also closes the connection.
+                            // No row gives 0. A scalar that cannot be converted to int also gives 0,
+                            // and the catch then closes the connection.
                             object obj = command.ExecuteScalar();
-                            if (!obj.Equals(null))
+                            if (obj != null)
                             {
                                 rev = Convert.ToInt32(obj);
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        Log.Add(ex.ToString());
                         connected = false;
                         DBClose();
                     }
@@ -333,8 +346,9 @@ namespace CardLogonClientSerive
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        Log.Add(ex.ToString());
                         connected = false;
                         DBClose();
                     }
@@ -446,27 +460,32 @@ namespace CardLogonClientSerive
             // CompleteRecord_All closes.
             sql.Append(",3");
             sql.Append(")");
-            if (ExecuteCMD(sql.ToString(), new SQLiteParameter[]
+            // The insert and the rowid query run under one hold of the lock, so no insert from
+            // another task on this connection can come between them.
+            lock (objforlock)
             {
-                new SQLiteParameter("@CardNo", CardNo),
-                new SQLiteParameter("@CardHolderName", GetCardHolderName(CardNo)),
-                new SQLiteParameter("@ComputerName", Computer.GetComputerName()),
-                new SQLiteParameter("@ComputerLogonName", UserName),
-                new SQLiteParameter("@ComputerMac", tupple.Item2),
-                new SQLiteParameter("@ComputerIP", tupple.Item1),
-                new SQLiteParameter("@LogonTime", StartTime),
-                new SQLiteParameter("@LogoutTime", EndTime)
-            }) > 0)
-            {
-                // last_insert_rowid gives the rowid of the most recent insert on this connection.
-                // This point is reached only after the insert affected a row; otherwise 0 is
-                // returned.
-                return GetFirstIntValue("select last_insert_rowid()");
+                if (ExecuteCMD(sql.ToString(), new SQLiteParameter[]
+                {
+                    new SQLiteParameter("@CardNo", CardNo),
+                    new SQLiteParameter("@CardHolderName", GetCardHolderName(CardNo)),
+                    new SQLiteParameter("@ComputerName", Computer.GetComputerName()),
+                    new SQLiteParameter("@ComputerLogonName", UserName),
+                    new SQLiteParameter("@ComputerMac", tupple.Item2),
+                    new SQLiteParameter("@ComputerIP", tupple.Item1),
+                    new SQLiteParameter("@LogonTime", StartTime),
+                    new SQLiteParameter("@LogoutTime", EndTime)
+                }) > 0)
+                {
+                    // last_insert_rowid gives the rowid of the most recent insert on this connection.
+                    // This point is reached only after the insert affected a row; otherwise 0 is
+                    // returned.
+                    return GetFirstIntValue("select last_insert_rowid()");
+                }
+                else
+                {
+                    return 0;
+                }          
             }
-            else
-            {
-                return 0;
-            }          
         }
 
         /// <summary>

@@ -99,8 +99,9 @@ namespace CardLogonClientSerive
             int i = driveu.IndexOf(drv);
 
             // Every USB arrival rescans all removable drives, so a drive already tracked is
-            // skipped here and never gets a second watcher.
-            if (i < 0)
+            // skipped here and never gets a second watcher. A drive without media cannot be
+            // watched; it is left untracked until a later arrival finds its media.
+            if (i < 0 && Directory.Exists(drv))
             {
                 driveu.Add(drv);
                 UDiskOn(drv);

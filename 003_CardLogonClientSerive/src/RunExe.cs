@@ -108,6 +108,11 @@ namespace CardLogonClientSerive
 
                 if (ptoken != IntPtr.Zero)
                     ApiDefinitions.CloseHandle(ptoken);
+                if (result)
+                {
+                    ApiDefinitions.CloseHandle(pi.hProcess);
+                    ApiDefinitions.CloseHandle(pi.hThread);
+                }
                 Log.Add("执行完");
                 Log.Add(pi.ToString());
             }

@@ -84,6 +84,20 @@ public class ServiceTests : IDisposable
     }
 
     [Fact]
+    public void HoldRowIdStaysTheHoldRowsWhileFileEventsInsert()
+    {
+        ServiceDesk.Rows("insert into FileMon (ID) values (100000)");
+        DataConn conn = new DataConn();
+        conn.DBOpen();
+        var files = System.Threading.Tasks.Task.Run(() => { for (int i = 0; i < 200; i++) conn.AddFileMon("1", "alice", 1, "E:\\f"); });
+        var ids = new System.Collections.Generic.List<long>();
+        for (int i = 0; i < 100; i++) ids.Add(conn.AddRecord_Hold(ServiceDesk.CpuCard, "alice", "", "", 0, 0));
+        files.Wait();
+        conn.DBClose();
+        Assert.Equal(ServiceDesk.Rows("select ID from LogonClient order by ID").ConvertAll(r => (long)r[0]), ids);
+    }
+
+    [Fact]
     public void LogArgumentWritesTheLogFile()
     {
         string log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log.txt");
