@@ -191,9 +191,10 @@ namespace MIREVIK.CardLogon.Excel
                 }
                 catch (Exception ex)
                 {
-                    // On a save failure the method reports the error and returns false straight
-                    // away, so the Quit below does not run on this path.
+                    // On a save failure the method reports the error, quits the application and
+                    // returns false.
                     MessageBox.Show("export Error！\n" + ex.Message);
+                    oExcelApp.Quit();
                     return false;
                 }
             }
@@ -319,6 +320,7 @@ namespace MIREVIK.CardLogon.Excel
                 catch (Exception ex)
                 {
                     MessageBox.Show("export Error！\n" + ex.Message);
+                    oExcelApp.Quit();
                     return false;
                 }
             }
@@ -387,6 +389,7 @@ namespace MIREVIK.CardLogon.Excel
                 catch (Exception ex)
                 {
                     MessageBox.Show("export Error！\n" + ex.Message);
+                    oExcelApp.Quit();
                     return false;
                 }
             }
