@@ -595,16 +595,16 @@ namespace CardLogonClientSerive
             // other code stores an empty action text.
             switch (Actiontype)
             {
-                case 1:
+                case (int)System.IO.WatcherChangeTypes.Created:
                     FileAction = "创建文件";
                     break;
-                case 2:
+                case (int)System.IO.WatcherChangeTypes.Deleted:
                     FileAction = "删除文件";
                     break;
-                case 4:
+                case (int)System.IO.WatcherChangeTypes.Changed:
                     FileAction = "修改文件";
                     break;
-                case 8:
+                case (int)System.IO.WatcherChangeTypes.Renamed:
                     FileAction = "改名";
                     break;
                 case 256:

@@ -210,7 +210,7 @@ namespace CardLogonClientSerive
         /// <returns></returns>
         private bool GetCardMemFromReg()
         {
-            M1CardMemery.CardType = 2;
+            M1CardMemery.CardType = CardType.M1;
             bool ret = false;
 
             Log.Add("读时间");

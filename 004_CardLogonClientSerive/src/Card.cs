@@ -189,7 +189,7 @@ namespace CardLogonClientSerive
         {
             // 8字节
             byte[] bt = new byte[30];
-            RFIDReader.YW_GetReaderSerial(1, bt);
+            RFIDReader.YW_GetReaderSerial(ReaderID, bt);
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < 8; i++)
             {
@@ -303,8 +303,8 @@ namespace CardLogonClientSerive
             {
                 return false;
             }
-            RFIDReader.YW_SearchCardMode(1, 65);
-            if (RFIDReader.YW_GetReaderNo(1, pcTagType) < 0)
+            RFIDReader.YW_SearchCardMode(ReaderID, 65);
+            if (RFIDReader.YW_GetReaderNo(ReaderID, pcTagType) < 0)
             {
                 CloseReader();
                 return false;
@@ -317,19 +317,19 @@ namespace CardLogonClientSerive
                 CloseReader();
                 return false;
             }
-            if (RFIDReader.YW_RequestCard(1, 38, ref TagType) < 0)
+            if (RFIDReader.YW_RequestCard(ReaderID, 38, ref TagType) < 0)
             {
                 CloseReader();
                 return false;
             }
-            if (RFIDReader.YW_AntiCollideAndSelect(1, 1, ref bActLen, ref bSak, PcShareCheck) < 0)
+            if (RFIDReader.YW_AntiCollideAndSelect(ReaderID, 1, ref bActLen, ref bSak, PcShareCheck) < 0)
             {
                 CloseReader();
                 return false;
             }
             UInt32 ui32 = BitConverter.ToUInt32(PcShareCheck, 0);
             CardUID = ui32.ToString();
-            RFIDReader.YW_CardHalt(1);
+            RFIDReader.YW_CardHalt(ReaderID);
             CloseReader();
 
             return true;
@@ -458,7 +458,7 @@ namespace CardLogonClientSerive
         {
             string serialstr = "";
             byte[] sn = new byte[8];
-            if (RFIDReader.YW_GetReaderSerial(1, sn) > 0)
+            if (RFIDReader.YW_GetReaderSerial(ReaderID, sn) > 0)
             {
                 UInt32 ui32 = BitConverter.ToUInt32(sn, 0);
                 serialstr = ui32.ToString();

@@ -176,7 +176,7 @@ namespace MIREVIK.CardLogon.CPUCard
         public static string GetReaderSerial()
         {
             byte[] readerSn = new byte[30];
-            RFIDReader.YW_GetReaderSerial(1, readerSn);
+            RFIDReader.YW_GetReaderSerial(ReaderID, readerSn);
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < 8; i++)
                 sb.Append(readerSn[i].ToString("X2"));
