@@ -507,8 +507,7 @@ namespace CardLogonClientSerive
             // With this filter, a record that has already been completed is no longer changed. The
             // result is true only when a row was updated.
             sql.Append(" and DataStatus=3");
-            bool ret = ExecuteCMD(sql.ToString(), new SQLiteParameter[] { new SQLiteParameter("@LogoutTime", EndTime) }) > 0;
-            return ret;
+            return ExecuteCMD(sql.ToString(), new SQLiteParameter[] { new SQLiteParameter("@LogoutTime", EndTime) }) > 0;
         }
 
         /// <summary>
@@ -529,8 +528,7 @@ namespace CardLogonClientSerive
             sql.Append($" TotalTime ={mins},ActionType={actiontype}, DataStatus=0 ");
             sql.Append($" where ID=");
             sql.Append(ID.ToString());
-            bool ret = ExecuteCMD(sql.ToString(), new SQLiteParameter[] { new SQLiteParameter("@LogoutTime", EndTime) }) > 0;
-            return ret;
+            return ExecuteCMD(sql.ToString(), new SQLiteParameter[] { new SQLiteParameter("@LogoutTime", EndTime) }) > 0;
         }
 
         /// <summary>
@@ -544,8 +542,7 @@ namespace CardLogonClientSerive
             sql.Append($" set DataStatus=0");
             sql.Append($" where DataStatus=3");
             // Returns false when there was nothing to close, not only on error.
-            bool ret = ExecuteCMD(sql.ToString()) > 0;
-            return ret;
+            return ExecuteCMD(sql.ToString()) > 0;
         }
 
         /// <summary>

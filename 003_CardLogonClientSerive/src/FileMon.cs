@@ -157,11 +157,7 @@ namespace CardLogonClientSerive
                 //设备拔出
                 DriveInfo[] Drives = DriveInfo.GetDrives();
 
-                var DrvSeq = Drives.Where(u => u.DriveType == DriveType.Removable).Select(u => u.Name);
-
-                string[] tmp = DrvSeq.ToArray();
-
-                DeleteFromDrive(tmp);
+                DeleteFromDrive(Drives.Where(u => u.DriveType == DriveType.Removable).Select(u => u.Name).ToArray());
             }
         }
 

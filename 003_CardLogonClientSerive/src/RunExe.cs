@@ -91,7 +91,6 @@ namespace CardLogonClientSerive
             {
                 Log.Add(FileName);
                 Log.Add(Param);
-                string exeName = FileName;
                 IntPtr ptoken = IntPtr.Zero;
 
                 // ptoken stays IntPtr.Zero if no token is obtained, and the close step below is
@@ -104,7 +103,7 @@ namespace CardLogonClientSerive
                 // in.
                 si.cb = (uint)System.Runtime.InteropServices.Marshal.SizeOf(si);
 
-                result = ApiDefinitions.CreateProcessAsUser(ptoken, exeName, Param, IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero, null, ref si, out pi);
+                result = ApiDefinitions.CreateProcessAsUser(ptoken, FileName, Param, IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero, null, ref si, out pi);
 
                 if (ptoken != IntPtr.Zero)
                     ApiDefinitions.CloseHandle(ptoken);

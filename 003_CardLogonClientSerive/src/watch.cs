@@ -191,9 +191,8 @@ namespace CardLogonClientSerive
             // For example, "258" gives bytes 0x02 and 0x01 plus zeros, so the result is 3. A
             // number that does not parse gives 0.
             byte tmp = 0;
-            string CardUID = CurrentCardNo;
             UInt64 CardNoU64;
-            if (UInt64.TryParse(CardUID, out CardNoU64))
+            if (UInt64.TryParse(CurrentCardNo, out CardNoU64))
             {
                 byte[] arr = System.BitConverter.GetBytes(CardNoU64);
                 foreach (byte ii in arr)
@@ -211,7 +210,6 @@ namespace CardLogonClientSerive
         private bool GetCardMemFromReg()
         {
             M1CardMemery.CardType = CardType.M1;
-            bool ret = false;
 
             Log.Add("读时间");
 
@@ -227,8 +225,7 @@ namespace CardLogonClientSerive
 
             Log.Add($"字节长度={cardinfo.Length}");
 
-            ret = M1CardMemery.DecodeAllBytes(cardinfo,GetCardUIDCheck());
-            return ret;
+            return M1CardMemery.DecodeAllBytes(cardinfo,GetCardUIDCheck());
         }
 
         /// <summary>
@@ -286,8 +283,7 @@ namespace CardLogonClientSerive
 
         private bool CheckTimeOut()
         {
-            DayOfWeek a = DateTime.Now.DayOfWeek;
-            int i = (int)a;
+            int i = (int)DateTime.Now.DayOfWeek;
             // Maps DayOfWeek, where Sunday is 0, to a row index: Monday 1 becomes 0, and Sunday 0
             // becomes 7 and then 6.
             if (i == 0)

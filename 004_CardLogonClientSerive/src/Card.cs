@@ -365,7 +365,7 @@ namespace CardLogonClientSerive
                 return false;
             }
 
-            actlen = (int)BitConverter.ToInt32(outbytes, 0);
+            actlen = BitConverter.ToInt32(outbytes, 0);
             // A blank card's length holds no data.
             if (actlen <= 4)
             {

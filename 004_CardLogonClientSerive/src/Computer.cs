@@ -49,9 +49,7 @@ namespace CardLogonClientSerive
         {
             try
             {
-                string userName = "";
-                userName = System.Environment.UserName;
-                return userName;
+                return System.Environment.UserName;
             }
             catch
             {

@@ -86,7 +86,6 @@ namespace CardLogonClientSerive
             {
                 lg.Add(FileName);
                 lg.Add(Param);
-                string exe = FileName;
                 IntPtr hTokenDup = IntPtr.Zero;
                 // The process gets the console user's token, so it belongs to the logged-on user;
                 // the token handle is closed once creation has been attempted.
@@ -97,7 +96,7 @@ namespace CardLogonClientSerive
                 ApiDefinitions.STARTUPINFO sInfo = new ApiDefinitions.STARTUPINFO();
 
                 sInfo.cb = (uint)Marshal.SizeOf(sInfo);
-                bool created = ApiDefinitions.CreateProcessAsUser(hTokenDup, exe, Param, IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero, null, ref sInfo, out pInfo);
+                bool created = ApiDefinitions.CreateProcessAsUser(hTokenDup, FileName, Param, IntPtr.Zero, IntPtr.Zero, false, 0, IntPtr.Zero, null, ref sInfo, out pInfo);
                 if (hTokenDup != IntPtr.Zero)
                     ApiDefinitions.CloseHandle(hTokenDup);
                 if (created)

@@ -181,9 +181,8 @@ namespace CardLogonClientSerive
         private byte GetCardUIDCheck()
         {
             byte resp = 0;
-            string cardno = CurrentCardNo;
             UInt32 UID;
-            if(UInt32.TryParse(cardno,out UID))
+            if(UInt32.TryParse(CurrentCardNo,out UID))
             {
                 byte[] bs = BitConverter.GetBytes(UID);
                 foreach(byte b in bs)
@@ -255,10 +254,9 @@ namespace CardLogonClientSerive
 
         private bool CheckTimeOut()
         {
-            DayOfWeek dayOfWeek = DateTime.Now.DayOfWeek;
             // DayOfWeek counts Sunday as 0. Moving it to 7 and subtracting one gives Monday 0
             // through Sunday 6, so Sunday uses row 6.
-            int weekday = (int)dayOfWeek;
+            int weekday = (int)DateTime.Now.DayOfWeek;
             if (weekday == 0)
             {
                 weekday = 7;

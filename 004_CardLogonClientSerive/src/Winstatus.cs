@@ -149,11 +149,10 @@ namespace CardLogonClientSerive
                 return false;
             // The struct is copied out before the buffer is freed, because PtrToStructure reads
             // that native memory.
-            Object wts_session_info_extended_object = Marshal.PtrToStructure(value, typeof(WTSINFOEXW));
+            WTSINFOEXW wts_session_info_extended =
+                (WTSINFOEXW)Marshal.PtrToStructure(value, typeof(WTSINFOEXW));
             if (value != IntPtr.Zero)
                 WTSFreeMemory(value);
-            WTSINFOEXW wts_session_info_extended =
-                (WTSINFOEXW)wts_session_info_extended_object;
 
             lg.Add(string.Format("Level={0}",wts_session_info_extended.Level));
             if (wts_session_info_extended.Level == 1)

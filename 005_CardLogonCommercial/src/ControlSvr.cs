@@ -14,10 +14,8 @@ namespace CardLogonCommercial
 		{
 			try
 		{
-			ServiceController[] array = ServiceController.GetServices();
-			ServiceController serviceController = Enumerable.FirstOrDefault<ServiceController>(array, new Func<ServiceController, bool>(service => service.ServiceName == "MIREVIK Logon"));
-			bool flag = serviceController != null && serviceController.Status == ServiceControllerStatus.Running;
-			if (flag)
+			ServiceController serviceController = ServiceController.GetServices().FirstOrDefault(service => service.ServiceName == "MIREVIK Logon");
+			if (serviceController != null && serviceController.Status == ServiceControllerStatus.Running)
 			{
 				serviceController.Pause();
 			}
@@ -31,15 +29,12 @@ namespace CardLogonCommercial
 		{
 			try
 		{
-			ServiceController[] array = ServiceController.GetServices();
-			ServiceController serviceController = Enumerable.FirstOrDefault<ServiceController>(array, new Func<ServiceController, bool>(service => service.ServiceName == "MIREVIK Logon"));
-			bool flag = serviceController != null && serviceController.Status != ServiceControllerStatus.Running;
-			if (flag)
+			ServiceController serviceController = ServiceController.GetServices().FirstOrDefault(service => service.ServiceName == "MIREVIK Logon");
+			if (serviceController != null && serviceController.Status != ServiceControllerStatus.Running)
 			{
 				// A paused service is resumed with Continue; Start is only for a service in any
 				// other non-running state.
-				bool flag2 = serviceController.Status == ServiceControllerStatus.Paused;
-				if (flag2)
+				if (serviceController.Status == ServiceControllerStatus.Paused)
 				{
 					serviceController.Continue();
 				}

@@ -97,7 +97,7 @@ namespace MIREVIK.CardLogon.CPUCard
             byte[] strbyte = Encoding.Unicode.GetBytes(sb.ToString());
             Len = strbyte.Length + 6 + 84 + 4;
             byte[] retBytes = new byte[Len];
-            Array.Copy(BitConverter.GetBytes((Int32)Len), retBytes, 4);
+            Array.Copy(BitConverter.GetBytes(Len), retBytes, 4);
             retBytes[5] = CardType;
             uint vd;
             if (!UInt32.TryParse(ValidDate, out vd))
