@@ -17,12 +17,12 @@ namespace CardLogonClientSerive
         string CurrentCardNo = "";
         /// <summary>
         /// Edition picks where the card's data comes from: 0 means the inserted card itself, and
-        /// any other value means the bytes stored in the database. M1 and M2 are the action codes
-        /// for leaving the allowed hours and for losing the card.
+        /// any other value means the bytes stored in the database. OutofTime and CardLeave are the
+        /// action codes for leaving the allowed hours and for losing the card.
         /// </summary>
         private int Edition=0;
-        private int M1 = 0;
-        private int M2 = 0;
+        private int OutofTime = 0;
+        private int CardLeave = 0;
         private DataConn conn;
         /// <summary>
         /// Static, so every Watch shares RecordID and LogonTime, and constructing a new Watch
@@ -58,8 +58,8 @@ namespace CardLogonClientSerive
         /// </summary>
         private void UpdateMParam()
         {
-            CardReg.GetValue(out Edition, out M1, out M2);
-            Log.Add($"Edition={Edition},M1={M1},M2={M2}");
+            CardReg.GetValue(out Edition, out OutofTime, out CardLeave);
+            Log.Add($"Edition={Edition},M1={OutofTime},M2={CardLeave}");
         }
 
         /// <summary>
@@ -74,7 +74,8 @@ namespace CardLogonClientSerive
             UpdateMParam();
             //读取插入的卡数据
             bool ret = GetCardTimePeriod();
-            // Without time windows the session is ended as if the card had been lost, using M2.
+            // Without time windows the session is ended as if the card had been lost, using
+            // CardLeave.
             if (!ret)
             {
                 Log.Add("获取时间失败");
@@ -233,11 +234,11 @@ namespace CardLogonClientSerive
         /// </summary>
         private void LockByTime()
         {
-            Log.Add($"Lock By Time={M1}");
-            // The stored action type is the base code plus M1, so the record shows which action
-            // was taken.
-            conn.CompleteRecord_Hold(RecordID, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),GetTimemins(),(int)(ActionType.ExpireSignOut+M1));
-            LockWin(M1);
+            Log.Add($"Lock By Time={OutofTime}");
+            // The stored action type is the base code plus OutofTime, so the record shows which
+            // action was taken.
+            conn.CompleteRecord_Hold(RecordID, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),GetTimemins(),(int)(ActionType.ExpireSignOut+OutofTime));
+            LockWin(OutofTime);
         }
 
         /// <summary>
@@ -245,9 +246,9 @@ namespace CardLogonClientSerive
         /// </summary>
         private void LockByCard()
         {
-            Log.Add($"Lock By Card={M2}");
-            conn.CompleteRecord_Hold(RecordID, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),GetTimemins(),(int)(ActionType.CardLose+M2));
-            LockWin(M2);
+            Log.Add($"Lock By Card={CardLeave}");
+            conn.CompleteRecord_Hold(RecordID, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),GetTimemins(),(int)(ActionType.CardLose+CardLeave));
+            LockWin(CardLeave);
         }
 
         private void LockWin(int M)

@@ -127,7 +127,7 @@ namespace CardLogonClientSerive
                 return 0;
             }
         }
-        public static void GetValue(out int Edition,out int Method1, out int Method2)
+        public static void GetValue(out int Edition,out int OutofTime, out int CardLeave)
         {
             RegistryKey rg = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32);
 
@@ -146,21 +146,21 @@ namespace CardLogonClientSerive
                object t2 = kg.GetValue("OutofTime");
                if (t2 == null)
                {
-                   Method1 = 0;
+                   OutofTime = 0;
                }
                else
                {
-                   Method1 = Convert.ToInt32(t2);
+                   OutofTime = Convert.ToInt32(t2);
                }
                object t3 = kg.GetValue("CardLeave");
                kg.Close();
                if (t3 == null)
                {
-                   Method2 = 0;
+                   CardLeave = 0;
                }
                else
                {
-                   Method2 = Convert.ToInt32(t3);
+                   CardLeave = Convert.ToInt32(t3);
                }
 
                
@@ -168,8 +168,8 @@ namespace CardLogonClientSerive
             catch
             {
                 Edition = 0;
-                Method1 = 0;
-                Method2 = 0;
+                OutofTime = 0;
+                CardLeave = 0;
             }
 
         }

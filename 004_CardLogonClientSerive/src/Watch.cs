@@ -1,9 +1,10 @@
 /*
  * Runs one check of the signed-in card against its limits each time a Watch is built. The
  * constructor starts a task that returns at once when no card number is set or the console session
- * is not unlocked, and otherwise reads Edition, M1 and M2. A nonzero M1 loads the time windows,
- * either from the card or from bytes stored under the card number, and acts when the clock is
- * outside all of today's windows. A nonzero M2 re-reads the card and acts after three mismatches.
+ * is not unlocked, and otherwise reads Edition, OutofTime and CardLeave. A nonzero OutofTime loads
+ * the time windows, either from the card or from bytes stored under the card number, and acts when
+ * the clock is outside all of today's windows. A nonzero CardLeave re-reads the card and acts after
+ * three mismatches.
  * CurrentCardNo is static, so every instance shares the last card number set.
  */
 using System;
@@ -28,8 +29,8 @@ namespace CardLogonClientSerive
         /// </summary>
         public static string CurrentCardNo = "";
         int Edition;
-        int M1 = 0;
-        int M2 = 0;
+        int OutofTime = 0;
+        int CardLeave = 0;
         /// <summary>
         /// Seven days by three windows, with row 0 for Monday and row 6 for Sunday; each entry
         /// packs a start and an end time in the form TimeInPeriod reads.
@@ -53,8 +54,8 @@ namespace CardLogonClientSerive
         }
         private void UpdateMParam()
         {
-            CardReg.GetValue(out Edition,out M1,out M2);
-            lg.Add(string.Format("Edition={0},M1={1},M2={2}", Edition, M1, M2));
+            CardReg.GetValue(out Edition,out OutofTime,out CardLeave);
+            lg.Add(string.Format("Edition={0},M1={1},M2={2}", Edition, OutofTime, CardLeave));
         }
         private void StartWatch()
         {
@@ -63,12 +64,12 @@ namespace CardLogonClientSerive
             // recorded and no action taken.
             if (CurrentCardNo == "") return;
             if (Winstatus.GetWinStatusUnLocked() == false) return;
-            // Must come before both checks: Edition, M1 and M2 are set only here, and Edition
-            // decides which reader calls are used below.
+            // Must come before both checks: Edition, OutofTime and CardLeave are set only here, and
+            // Edition decides which reader calls are used below.
             UpdateMParam();
-            if (M1 != 0)
+            if (OutofTime != 0)
             {
-                lg.Add(string.Format("M1!=0,M1={0}", M1));
+                lg.Add(string.Format("M1!=0,M1={0}", OutofTime));
                 bool get = GetCardTimePeriod();
                 lg.Add(string.Format("GetCardTimePeriod={0}", get));
                 // The window read must succeed first, so a failed read never leads to a lock.
@@ -78,7 +79,7 @@ namespace CardLogonClientSerive
                     LockByTime();
                 }
             }
-            if (M2 != 0)
+            if (CardLeave != 0)
             {
                 int FailCount = 0;
                 // At most three reads happen: a match breaks at once, and the third mismatch acts
@@ -212,18 +213,18 @@ namespace CardLogonClientSerive
 
         private void LockByTime()
         {
-            lg.Add(string.Format("Lock By Time={0}", M1));
-            // The event is recorded before acting. M1 values 1–4 give codes 12–15, which stay
-            // apart from the 16–19 that LockByCard stores for M2 values 1–4.
-            Conn.AddNewRecord(CurrentCardNo, Computer.GetUserName(), System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), 0, M1 + 11);
-            LockWin(M1);
+            lg.Add(string.Format("Lock By Time={0}", OutofTime));
+            // The event is recorded before acting. OutofTime values 1–4 give codes 12–15, which
+            // stay apart from the 16–19 that LockByCard stores for CardLeave values 1–4.
+            Conn.AddNewRecord(CurrentCardNo, Computer.GetUserName(), System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), 0, OutofTime + 11);
+            LockWin(OutofTime);
         }
 
         private void LockByCard()
         {
-            lg.Add(string.Format("Lock By Card={0}", M2));
-            Conn.AddNewRecord(CurrentCardNo, Computer.GetUserName(), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), 0, M2 + 15);
-            LockWin(M2);
+            lg.Add(string.Format("Lock By Card={0}", CardLeave));
+            Conn.AddNewRecord(CurrentCardNo, Computer.GetUserName(), DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), 0, CardLeave + 15);
+            LockWin(CardLeave);
         }
 
         private void LockWin(int M)

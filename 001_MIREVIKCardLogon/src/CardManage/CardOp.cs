@@ -225,7 +225,7 @@ namespace MIREVIK.CardLogon.CardManage
         }
 
 
-        public static bool WriteValue(int Edittion,int Method1,int Method2)
+        public static bool WriteValue(int Edittion,int OutofTime,int CardLeave)
         {
             bool ret = false;
 
@@ -234,8 +234,8 @@ namespace MIREVIK.CardLogon.CardManage
             {
                 Microsoft.Win32.RegistryKey key = non.CreateSubKey(WinKey);
                 key.SetValue("Edition", Edittion, Microsoft.Win32.RegistryValueKind.DWord);
-                key.SetValue("OutofTime", Method1, Microsoft.Win32.RegistryValueKind.DWord);
-                key.SetValue("CardLeave", Method2, Microsoft.Win32.RegistryValueKind.DWord);
+                key.SetValue("OutofTime", OutofTime, Microsoft.Win32.RegistryValueKind.DWord);
+                key.SetValue("CardLeave", CardLeave, Microsoft.Win32.RegistryValueKind.DWord);
                 key.Close();
                 ret = true;
             }
@@ -285,7 +285,7 @@ namespace MIREVIK.CardLogon.CardManage
             return ret;
 
         }
-        public static void GetValue(out int Method1,out int Method2)
+        public static void GetValue(out int OutofTime,out int CardLeave)
         {
             Microsoft.Win32.RegistryKey non = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
             try
@@ -294,19 +294,19 @@ namespace MIREVIK.CardLogon.CardManage
                 Microsoft.Win32.RegistryKey key = non.CreateSubKey(WinKey);
                 object data=key.GetValue("OutofTime");
                 if(data==null)
-                    Method1= 0;
+                    OutofTime= 0;
                 else
-                    Method1=Convert.ToInt32( data);
+                    OutofTime=Convert.ToInt32( data);
                 data = key.GetValue("CardLeave");
                 key.Close();
                 if (data == null)
-                    Method2= 0;
+                    CardLeave= 0;
                 else
-                    Method2 = Convert.ToInt32(data);
+                    CardLeave = Convert.ToInt32(data);
             }
             catch       {
-                Method1 = 0;
-                Method2 = 0;
+                OutofTime = 0;
+                CardLeave = 0;
             }
         }
     }
