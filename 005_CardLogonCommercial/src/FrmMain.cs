@@ -17,16 +17,16 @@ namespace CardLogonCommercial{
 		private Panel panel3;
 		private Panel panel2;
 		private StatusStrip statusStrip1;
-		private IMToolBarButton btnConfig;
-		private IMToolBarButton imToolBarButton4;
-		private IMToolBarButton imToolBarButton3;
-		private IMToolBarButton imToolBarButton7;
-		private IMToolBarButton imToolBarButton6;
+		private IMToolBarButton btnAbout;
+		private IMToolBarButton btnExit;
+		private IMToolBarButton btnCards;
+		private IMToolBarButton btnUser;
+		private IMToolBarButton btnRecord;
 		private Panel panel6;
 		private ToolStripStatusLabel slCompany;
-		private IMToolBarButton imToolBarButton1;
-		private IMToolBarButton imToolBarButton2;
-		private IMToolBarButton imToolBarButton5;
+		private IMToolBarButton btnConfig;
+		private IMToolBarButton btnLogonForm;
+		private IMToolBarButton btnFileMon;
 		private Panel panel7;
 
 		public FrmMain(FrmManage FM):base(FM.YOWOparam,"Main") {
@@ -47,14 +47,14 @@ namespace CardLogonCommercial{
 					this.Text = "Windows智能卡登录管理(专业版)";
 				else
 					this.Text = "Windows智能卡登录管理(通用版)";
-				imToolBarButton3.btnText = "卡管理";
-				imToolBarButton6.btnText = "查询";
-				imToolBarButton7.btnText = "用户";
-				imToolBarButton1.btnText = "设置";
-				imToolBarButton2.btnText = "界面";
-				imToolBarButton5.btnText = "U盘监控";
-				btnConfig.btnText = "关于";
-				imToolBarButton4.btnText = "退出";
+				btnCards.btnText = "卡管理";
+				btnRecord.btnText = "查询";
+				btnUser.btnText = "用户";
+				btnConfig.btnText = "设置";
+				btnLogonForm.btnText = "界面";
+				btnFileMon.btnText = "U盘监控";
+				btnAbout.btnText = "关于";
+				btnExit.btnText = "退出";
 				slCompany.Text = "示例卡系统有限公司";
 			}
 			else {
@@ -62,14 +62,14 @@ namespace CardLogonCommercial{
 					this.Text = "RFID Logon For Windows(Professional)";
 				else
 					this.Text = "RFID Logon For Windows(General)";
-				imToolBarButton3.btnText = "Cards";
-				imToolBarButton6.btnText = "Record";
-				imToolBarButton7.btnText = "User";
-				imToolBarButton1.btnText = "Config";
-				imToolBarButton2.btnText = "LogonForm";
-				imToolBarButton5.btnText = "FileMon";
-				btnConfig.btnText = "About";				
-				imToolBarButton4.btnText = "Exit";
+				btnCards.btnText = "Cards";
+				btnRecord.btnText = "Record";
+				btnUser.btnText = "User";
+				btnConfig.btnText = "Config";
+				btnLogonForm.btnText = "LogonForm";
+				btnFileMon.btnText = "FileMon";
+				btnAbout.btnText = "About";				
+				btnExit.btnText = "Exit";
 				slCompany.Text = "Sample Card Systems Co.,Ltd";
 			}
 		}
@@ -87,7 +87,7 @@ namespace CardLogonCommercial{
 			(imBB as IMToolBarButton).Selected = true;
 		}
 
-		private void imToolBarButton1_Click(object sender, EventArgs e) {
+		private void ToolBarButton_Click(object sender, EventArgs e) {
 			ClearOtherSelected(sender);
       // Shared by every toolbar button except Exit; FormType picks which page opens.
       fm.ShowForm((sender as IMToolBarButton).FormType);
@@ -97,7 +97,7 @@ namespace CardLogonCommercial{
 			
 		}
 
-		private void imToolBarButton4_Click(object sender, EventArgs e) {
+		private void btnExit_Click(object sender, EventArgs e) {
 			this.Close();
 		}
 
@@ -144,16 +144,16 @@ namespace CardLogonCommercial{
 			this.statusStrip1 = new StatusStrip();
 			this.slCompany = new ToolStripStatusLabel();
 			this.panel2 = new Panel();
-			this.imToolBarButton5 = new IMToolBarButton();
+			this.btnFileMon = new IMToolBarButton();
 			this.panel7 = new Panel();
-			this.imToolBarButton2 = new IMToolBarButton();
-			this.imToolBarButton1 = new IMToolBarButton();
-			this.panel6 = new Panel();
-			this.imToolBarButton7 = new IMToolBarButton();
-			this.imToolBarButton6 = new IMToolBarButton();
+			this.btnLogonForm = new IMToolBarButton();
 			this.btnConfig = new IMToolBarButton();
-			this.imToolBarButton4 = new IMToolBarButton();
-			this.imToolBarButton3 = new IMToolBarButton();
+			this.panel6 = new Panel();
+			this.btnUser = new IMToolBarButton();
+			this.btnRecord = new IMToolBarButton();
+			this.btnAbout = new IMToolBarButton();
+			this.btnExit = new IMToolBarButton();
+			this.btnCards = new IMToolBarButton();
 			this.panel1.SuspendLayout();
 			this.statusStrip1.SuspendLayout();
 			this.panel2.SuspendLayout();
@@ -198,153 +198,153 @@ namespace CardLogonCommercial{
 			this.slCompany.Text = " 示例卡系统有限公司";
 			// panel2
 			this.panel2.BackColor = SystemColors.ControlLight;
-			this.panel2.Controls.Add(this.imToolBarButton5);
+			this.panel2.Controls.Add(this.btnFileMon);
 			this.panel2.Controls.Add(this.panel7);
-			this.panel2.Controls.Add(this.imToolBarButton2);
-			this.panel2.Controls.Add(this.imToolBarButton1);
-			this.panel2.Controls.Add(this.panel6);
-			this.panel2.Controls.Add(this.imToolBarButton7);
-			this.panel2.Controls.Add(this.imToolBarButton6);
+			this.panel2.Controls.Add(this.btnLogonForm);
 			this.panel2.Controls.Add(this.btnConfig);
-			this.panel2.Controls.Add(this.imToolBarButton4);
-			this.panel2.Controls.Add(this.imToolBarButton3);
+			this.panel2.Controls.Add(this.panel6);
+			this.panel2.Controls.Add(this.btnUser);
+			this.panel2.Controls.Add(this.btnRecord);
+			this.panel2.Controls.Add(this.btnAbout);
+			this.panel2.Controls.Add(this.btnExit);
+			this.panel2.Controls.Add(this.btnCards);
 			this.panel2.Dock = DockStyle.Top;
 			this.panel2.Location = new Point(3, 51);
 			this.panel2.Name = "panel2";
 			this.panel2.Size = new Size(762, 71);
 			this.panel2.TabIndex = 1;
-			// imToolBarButton5
-			this.imToolBarButton5.BackColor = SystemColors.ControlLight;
-			this.imToolBarButton5.BtnEnabled = true;
-			this.imToolBarButton5.btnText = "U盘监控";
-			this.imToolBarButton5.Dock = DockStyle.Left;
-			this.imToolBarButton5.FormType = MIREVIKForms.FileMon;
-			this.imToolBarButton5.InitalBmp = Properties.Resources.Static;
-			this.imToolBarButton5.Location = new Point(439, 0);
-			this.imToolBarButton5.Name = "imToolBarButton5";
-			this.imToolBarButton5.Selected = false;
-			this.imToolBarButton5.Size = new Size(75, 71);
-			this.imToolBarButton5.TabIndex = 11;
-			this.imToolBarButton5.UnEnableBmp = null;
-			this.imToolBarButton5.UserLevel = 0;
-			this.imToolBarButton5.Click += new EventHandler(this.imToolBarButton1_Click);
+			// btnFileMon
+			this.btnFileMon.BackColor = SystemColors.ControlLight;
+			this.btnFileMon.BtnEnabled = true;
+			this.btnFileMon.btnText = "U盘监控";
+			this.btnFileMon.Dock = DockStyle.Left;
+			this.btnFileMon.FormType = MIREVIKForms.FileMon;
+			this.btnFileMon.InitalBmp = Properties.Resources.Static;
+			this.btnFileMon.Location = new Point(439, 0);
+			this.btnFileMon.Name = "btnFileMon";
+			this.btnFileMon.Selected = false;
+			this.btnFileMon.Size = new Size(75, 71);
+			this.btnFileMon.TabIndex = 11;
+			this.btnFileMon.UnEnableBmp = null;
+			this.btnFileMon.UserLevel = 0;
+			this.btnFileMon.Click += new EventHandler(this.ToolBarButton_Click);
 			// panel7
 			this.panel7.Dock = DockStyle.Left;
 			this.panel7.Location = new Point(407, 0);
 			this.panel7.Name = "panel7";
 			this.panel7.Size = new Size(32, 71);
 			this.panel7.TabIndex = 10;
-			// imToolBarButton2
-			this.imToolBarButton2.BackColor = SystemColors.ControlLight;
-			this.imToolBarButton2.BtnEnabled = true;
-			this.imToolBarButton2.btnText = "界面设置";
-			this.imToolBarButton2.Dock = DockStyle.Left;
-			this.imToolBarButton2.FormType = MIREVIKForms.LogonForm;
-			this.imToolBarButton2.InitalBmp = Properties.Resources.win;
-			this.imToolBarButton2.Location = new Point(332, 0);
-			this.imToolBarButton2.Name = "imToolBarButton2";
-			this.imToolBarButton2.Selected = false;
-			this.imToolBarButton2.Size = new Size(75, 71);
-			this.imToolBarButton2.TabIndex = 9;
-			this.imToolBarButton2.UnEnableBmp = null;
-			this.imToolBarButton2.UserLevel = 0;
-			this.imToolBarButton2.Click += new EventHandler(this.imToolBarButton1_Click);
-			// imToolBarButton1
-			this.imToolBarButton1.BackColor = SystemColors.ControlLight;
-			this.imToolBarButton1.BtnEnabled = true;
-			this.imToolBarButton1.btnText = "锁屏设置";
-			this.imToolBarButton1.Dock = DockStyle.Left;
-			this.imToolBarButton1.FormType = MIREVIKForms.Config;
-			this.imToolBarButton1.InitalBmp = Properties.Resources.IMC1;
-			this.imToolBarButton1.Location = new Point(257, 0);
-			this.imToolBarButton1.Name = "imToolBarButton1";
-			this.imToolBarButton1.Selected = false;
-			this.imToolBarButton1.Size = new Size(75, 71);
-			this.imToolBarButton1.TabIndex = 8;
-			this.imToolBarButton1.UnEnableBmp = null;
-			this.imToolBarButton1.UserLevel = 0;
-			this.imToolBarButton1.Click += new EventHandler(this.imToolBarButton1_Click);
+			// btnLogonForm
+			this.btnLogonForm.BackColor = SystemColors.ControlLight;
+			this.btnLogonForm.BtnEnabled = true;
+			this.btnLogonForm.btnText = "界面设置";
+			this.btnLogonForm.Dock = DockStyle.Left;
+			this.btnLogonForm.FormType = MIREVIKForms.LogonForm;
+			this.btnLogonForm.InitalBmp = Properties.Resources.win;
+			this.btnLogonForm.Location = new Point(332, 0);
+			this.btnLogonForm.Name = "btnLogonForm";
+			this.btnLogonForm.Selected = false;
+			this.btnLogonForm.Size = new Size(75, 71);
+			this.btnLogonForm.TabIndex = 9;
+			this.btnLogonForm.UnEnableBmp = null;
+			this.btnLogonForm.UserLevel = 0;
+			this.btnLogonForm.Click += new EventHandler(this.ToolBarButton_Click);
+			// btnConfig
+			this.btnConfig.BackColor = SystemColors.ControlLight;
+			this.btnConfig.BtnEnabled = true;
+			this.btnConfig.btnText = "锁屏设置";
+			this.btnConfig.Dock = DockStyle.Left;
+			this.btnConfig.FormType = MIREVIKForms.Config;
+			this.btnConfig.InitalBmp = Properties.Resources.IMC1;
+			this.btnConfig.Location = new Point(257, 0);
+			this.btnConfig.Name = "btnConfig";
+			this.btnConfig.Selected = false;
+			this.btnConfig.Size = new Size(75, 71);
+			this.btnConfig.TabIndex = 8;
+			this.btnConfig.UnEnableBmp = null;
+			this.btnConfig.UserLevel = 0;
+			this.btnConfig.Click += new EventHandler(this.ToolBarButton_Click);
 			// panel6
 			this.panel6.Dock = DockStyle.Left;
 			this.panel6.Location = new Point(225, 0);
 			this.panel6.Name = "panel6";
 			this.panel6.Size = new Size(32, 71);
 			this.panel6.TabIndex = 7;
-			// imToolBarButton7
-			this.imToolBarButton7.BackColor = SystemColors.ControlLight;
-			this.imToolBarButton7.BtnEnabled = true;
-			this.imToolBarButton7.btnText = "用户";
-			this.imToolBarButton7.Dock = DockStyle.Left;
-			this.imToolBarButton7.FormType = MIREVIKForms.User;
-			this.imToolBarButton7.InitalBmp = Properties.Resources.user2;
-			this.imToolBarButton7.Location = new Point(150, 0);
-			this.imToolBarButton7.Name = "imToolBarButton7";
-			this.imToolBarButton7.Selected = false;
-			this.imToolBarButton7.Size = new Size(75, 71);
-			this.imToolBarButton7.TabIndex = 6;
-			this.imToolBarButton7.UnEnableBmp = null;
-			this.imToolBarButton7.UserLevel = 0;
-			this.imToolBarButton7.Click += new EventHandler(this.imToolBarButton1_Click);
-			// imToolBarButton6
-			this.imToolBarButton6.BackColor = SystemColors.ControlLight;
-			this.imToolBarButton6.BtnEnabled = true;
-			this.imToolBarButton6.btnText = "查询";
-			this.imToolBarButton6.Dock = DockStyle.Left;
-			this.imToolBarButton6.FormType = MIREVIKForms.Record;
-			this.imToolBarButton6.InitalBmp = Properties.Resources.Search;
-			this.imToolBarButton6.Location = new Point(75, 0);
-			this.imToolBarButton6.Name = "imToolBarButton6";
-			this.imToolBarButton6.Selected = false;
-			this.imToolBarButton6.Size = new Size(75, 71);
-			this.imToolBarButton6.TabIndex = 5;
-			this.imToolBarButton6.UnEnableBmp = null;
-			this.imToolBarButton6.UserLevel = 0;
-			this.imToolBarButton6.Click += new EventHandler(this.imToolBarButton1_Click);
-			// btnConfig
-			this.btnConfig.BackColor = SystemColors.ControlLight;
-			this.btnConfig.BtnEnabled = true;
-			this.btnConfig.btnText = "关于";
-			this.btnConfig.Dock = DockStyle.Right;
-			this.btnConfig.FormType = MIREVIKForms.About;
-			this.btnConfig.InitalBmp = Properties.Resources.logo;
-			this.btnConfig.Location = new Point(612, 0);
-			this.btnConfig.Name = "btnConfig";
-			this.btnConfig.Selected = false;
-			this.btnConfig.Size = new Size(75, 71);
-			this.btnConfig.TabIndex = 4;
-			this.btnConfig.UnEnableBmp = Properties.Resources.IMC2;
-			this.btnConfig.UserLevel = 0;
-			this.btnConfig.Click += new EventHandler(this.imToolBarButton1_Click);
-			// imToolBarButton4
-			this.imToolBarButton4.BackColor = SystemColors.ControlLight;
-			this.imToolBarButton4.BtnEnabled = true;
-			this.imToolBarButton4.btnText = "退出";
-			this.imToolBarButton4.Dock = DockStyle.Right;
-			this.imToolBarButton4.FormType = MIREVIKForms.User;
-			this.imToolBarButton4.InitalBmp = Properties.Resources.IMD1;
-			this.imToolBarButton4.Location = new Point(687, 0);
-			this.imToolBarButton4.Name = "imToolBarButton4";
-			this.imToolBarButton4.Selected = false;
-			this.imToolBarButton4.Size = new Size(75, 71);
-			this.imToolBarButton4.TabIndex = 3;
-			this.imToolBarButton4.UnEnableBmp = null;
-			this.imToolBarButton4.UserLevel = 0;
-			this.imToolBarButton4.Click += new EventHandler(this.imToolBarButton4_Click);
-			// imToolBarButton3
-			this.imToolBarButton3.BackColor = SystemColors.ControlLight;
-			this.imToolBarButton3.BtnEnabled = true;
-			this.imToolBarButton3.btnText = "卡管理";
-			this.imToolBarButton3.Dock = DockStyle.Left;
-			this.imToolBarButton3.FormType = MIREVIKForms.Cards;
-			this.imToolBarButton3.InitalBmp = Properties.Resources.Card;
-			this.imToolBarButton3.Location = new Point(0, 0);
-			this.imToolBarButton3.Name = "imToolBarButton3";
-			this.imToolBarButton3.Selected = false;
-			this.imToolBarButton3.Size = new Size(75, 71);
-			this.imToolBarButton3.TabIndex = 2;
-			this.imToolBarButton3.UnEnableBmp = null;
-			this.imToolBarButton3.UserLevel = 0;
-			this.imToolBarButton3.Click += new EventHandler(this.imToolBarButton1_Click);
+			// btnUser
+			this.btnUser.BackColor = SystemColors.ControlLight;
+			this.btnUser.BtnEnabled = true;
+			this.btnUser.btnText = "用户";
+			this.btnUser.Dock = DockStyle.Left;
+			this.btnUser.FormType = MIREVIKForms.User;
+			this.btnUser.InitalBmp = Properties.Resources.user2;
+			this.btnUser.Location = new Point(150, 0);
+			this.btnUser.Name = "btnUser";
+			this.btnUser.Selected = false;
+			this.btnUser.Size = new Size(75, 71);
+			this.btnUser.TabIndex = 6;
+			this.btnUser.UnEnableBmp = null;
+			this.btnUser.UserLevel = 0;
+			this.btnUser.Click += new EventHandler(this.ToolBarButton_Click);
+			// btnRecord
+			this.btnRecord.BackColor = SystemColors.ControlLight;
+			this.btnRecord.BtnEnabled = true;
+			this.btnRecord.btnText = "查询";
+			this.btnRecord.Dock = DockStyle.Left;
+			this.btnRecord.FormType = MIREVIKForms.Record;
+			this.btnRecord.InitalBmp = Properties.Resources.Search;
+			this.btnRecord.Location = new Point(75, 0);
+			this.btnRecord.Name = "btnRecord";
+			this.btnRecord.Selected = false;
+			this.btnRecord.Size = new Size(75, 71);
+			this.btnRecord.TabIndex = 5;
+			this.btnRecord.UnEnableBmp = null;
+			this.btnRecord.UserLevel = 0;
+			this.btnRecord.Click += new EventHandler(this.ToolBarButton_Click);
+			// btnAbout
+			this.btnAbout.BackColor = SystemColors.ControlLight;
+			this.btnAbout.BtnEnabled = true;
+			this.btnAbout.btnText = "关于";
+			this.btnAbout.Dock = DockStyle.Right;
+			this.btnAbout.FormType = MIREVIKForms.About;
+			this.btnAbout.InitalBmp = Properties.Resources.logo;
+			this.btnAbout.Location = new Point(612, 0);
+			this.btnAbout.Name = "btnAbout";
+			this.btnAbout.Selected = false;
+			this.btnAbout.Size = new Size(75, 71);
+			this.btnAbout.TabIndex = 4;
+			this.btnAbout.UnEnableBmp = Properties.Resources.IMC2;
+			this.btnAbout.UserLevel = 0;
+			this.btnAbout.Click += new EventHandler(this.ToolBarButton_Click);
+			// btnExit
+			this.btnExit.BackColor = SystemColors.ControlLight;
+			this.btnExit.BtnEnabled = true;
+			this.btnExit.btnText = "退出";
+			this.btnExit.Dock = DockStyle.Right;
+			this.btnExit.FormType = MIREVIKForms.User;
+			this.btnExit.InitalBmp = Properties.Resources.IMD1;
+			this.btnExit.Location = new Point(687, 0);
+			this.btnExit.Name = "btnExit";
+			this.btnExit.Selected = false;
+			this.btnExit.Size = new Size(75, 71);
+			this.btnExit.TabIndex = 3;
+			this.btnExit.UnEnableBmp = null;
+			this.btnExit.UserLevel = 0;
+			this.btnExit.Click += new EventHandler(this.btnExit_Click);
+			// btnCards
+			this.btnCards.BackColor = SystemColors.ControlLight;
+			this.btnCards.BtnEnabled = true;
+			this.btnCards.btnText = "卡管理";
+			this.btnCards.Dock = DockStyle.Left;
+			this.btnCards.FormType = MIREVIKForms.Cards;
+			this.btnCards.InitalBmp = Properties.Resources.Card;
+			this.btnCards.Location = new Point(0, 0);
+			this.btnCards.Name = "btnCards";
+			this.btnCards.Selected = false;
+			this.btnCards.Size = new Size(75, 71);
+			this.btnCards.TabIndex = 2;
+			this.btnCards.UnEnableBmp = null;
+			this.btnCards.UserLevel = 0;
+			this.btnCards.Click += new EventHandler(this.ToolBarButton_Click);
 			// FrmMain
 			this.AutoScaleDimensions = new SizeF(6F, 12F);
 			this.AutoScaleMode = AutoScaleMode.Font;

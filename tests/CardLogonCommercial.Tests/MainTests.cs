@@ -35,7 +35,7 @@ public class MainTests
         var shown = new System.Collections.Generic.Dictionary<string, bool>();
         fm.OnFormShow += (page, config) => shown[((Form)page).Name] = config;
 
-        var buttons = main.Controls.Find("panel2", true).Single().Controls.OfType<IMToolBarButton>().Where(b => b.Name != "imToolBarButton4").ToList();
+        var buttons = main.Controls.Find("panel2", true).Single().Controls.OfType<IMToolBarButton>().Where(b => b.Name != "btnExit").ToList();
         Assert.Equal(7, buttons.Count);
         Panel pages = (Panel)main.Controls.Find("panel5", true).Single();
         foreach (IMToolBarButton button in buttons)
