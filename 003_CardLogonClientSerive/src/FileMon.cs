@@ -25,11 +25,11 @@ namespace CardLogonClientSerive
 
         /// <summary>
         /// Root names, such as E:\, of the removable drives being watched, kept in step with the
-        /// watchers list.
+        /// driveWatchers list.
         /// </summary>
-        private List<string> driveu = new List<string>();
+        private List<string> watchedDrives = new List<string>();
 
-        private List<FileSystemWatcher> filemon = new List<FileSystemWatcher>();
+        private List<FileSystemWatcher> driveWatchers = new List<FileSystemWatcher>();
 
         public FileMon(bool Enabled)
         {
@@ -61,7 +61,7 @@ namespace CardLogonClientSerive
             f.Deleted += new FileSystemEventHandler(filemon_event);
             f.Renamed += new RenamedEventHandler(filemon_event);
             f.EnableRaisingEvents = true;
-            filemon.Add(f);
+            driveWatchers.Add(f);
             //记录U盘插入
             if (FileChange != null)
             {
@@ -75,13 +75,13 @@ namespace CardLogonClientSerive
         {
             // Watchers are found by Path, which holds the same drive name that was passed to
             // UDiskOn.
-            int i = filemon.FindIndex(u => u.Path.Equals(drv));
+            int i = driveWatchers.FindIndex(u => u.Path.Equals(drv));
 
             if (i >= 0)
             {
-                filemon[i].EnableRaisingEvents = false;
-                filemon[i].Dispose();
-                filemon.RemoveAt(i);
+                driveWatchers[i].EnableRaisingEvents = false;
+                driveWatchers[i].Dispose();
+                driveWatchers.RemoveAt(i);
                 //记录U盘拔出
                 if (FileChange != null)
                 {
@@ -96,14 +96,14 @@ namespace CardLogonClientSerive
         /// <param name="drv"></param>
         private  void AddToDrive(string drv)
         {
-            int i = driveu.IndexOf(drv);
+            int i = watchedDrives.IndexOf(drv);
 
             // Every USB arrival rescans all removable drives, so a drive already tracked is
             // skipped here and never gets a second watcher. A drive without media cannot be
             // watched; it is left untracked until a later arrival finds its media.
             if (i < 0 && Directory.Exists(drv))
             {
-                driveu.Add(drv);
+                watchedDrives.Add(drv);
                 UDiskOn(drv);
             }
         }
@@ -116,13 +116,13 @@ namespace CardLogonClientSerive
         {
             string a = "";
             // Walking backwards keeps the indexes valid while entries are removed.
-            for (int i = driveu.Count - 1; i >=0; i--)
+            for (int i = watchedDrives.Count - 1; i >=0; i--)
             {
-                a = driveu[i];
+                a = watchedDrives[i];
 
                 if (!alldrv.Contains(a))
                 {
-                    driveu.RemoveAt(i);
+                    watchedDrives.RemoveAt(i);
                     UDiskRemove(a);
                 }
             }

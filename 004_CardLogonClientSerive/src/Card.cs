@@ -295,8 +295,8 @@ namespace CardLogonClientSerive
             UInt16 TagType = 0;
             byte bActLen = 0;
             byte bSak = 0;
-            byte[] pcTagType = new byte[8];
-            byte[] PcShareCheck = new byte[8];
+            byte[] readerNo = new byte[8];
+            byte[] cardSerial = new byte[8];
 
             CardUID = "";
             if (!OpenReader())
@@ -304,13 +304,13 @@ namespace CardLogonClientSerive
                 return false;
             }
             RFIDReader.YW_SearchCardMode(ReaderID, 65);
-            if (RFIDReader.YW_GetReaderNo(ReaderID, pcTagType) < 0)
+            if (RFIDReader.YW_GetReaderNo(ReaderID, readerNo) < 0)
             {
                 CloseReader();
                 return false;
             }
 
-            string devicestr = System.Text.Encoding.ASCII.GetString(pcTagType);
+            string devicestr = System.Text.Encoding.ASCII.GetString(readerNo);
 
             if (!devicestr.Contains(@"YW-DL"))
             {
@@ -322,12 +322,12 @@ namespace CardLogonClientSerive
                 CloseReader();
                 return false;
             }
-            if (RFIDReader.YW_AntiCollideAndSelect(ReaderID, 1, ref bActLen, ref bSak, PcShareCheck) < 0)
+            if (RFIDReader.YW_AntiCollideAndSelect(ReaderID, 1, ref bActLen, ref bSak, cardSerial) < 0)
             {
                 CloseReader();
                 return false;
             }
-            UInt32 ui32 = BitConverter.ToUInt32(PcShareCheck, 0);
+            UInt32 ui32 = BitConverter.ToUInt32(cardSerial, 0);
             CardUID = ui32.ToString();
             RFIDReader.YW_CardHalt(ReaderID);
             CloseReader();

@@ -89,8 +89,8 @@ namespace CardLogonClientSerive
                 IntPtr hTokenDup = IntPtr.Zero;
                 // The process gets the console user's token, so it belongs to the logged-on user;
                 // the token handle is closed once creation has been attempted.
-                uint seersid = ApiDefinitions.WTSGetActiveConsoleSessionId();
-                ApiDefinitions.WTSQueryUserToken(seersid, ref hTokenDup);
+                uint sessionId = ApiDefinitions.WTSGetActiveConsoleSessionId();
+                ApiDefinitions.WTSQueryUserToken(sessionId, ref hTokenDup);
 
                 ApiDefinitions.PROCESS_INFORMATION pInfo = new ApiDefinitions.PROCESS_INFORMATION();
                 ApiDefinitions.STARTUPINFO sInfo = new ApiDefinitions.STARTUPINFO();

@@ -166,10 +166,10 @@ namespace MIREVIK.CardLogon.CardManage
         {
             bool ret = false;
 
-            Microsoft.Win32.RegistryKey non = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
+            Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
             try
             {
-                Microsoft.Win32.RegistryKey key = non.CreateSubKey(SoftKey);
+                Microsoft.Win32.RegistryKey key = baseKey.CreateSubKey(SoftKey);
                 key.SetValue(CardNo, Data,Microsoft.Win32.RegistryValueKind.Binary);
                 key.Close();
                 ret = true;
@@ -181,10 +181,10 @@ namespace MIREVIK.CardLogon.CardManage
         {
             bool ret = false;
 
-            Microsoft.Win32.RegistryKey non = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
+            Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
             try
             {
-                Microsoft.Win32.RegistryKey key = non.CreateSubKey(FilterKey);
+                Microsoft.Win32.RegistryKey key = baseKey.CreateSubKey(FilterKey);
                 key.SetValue("",  "ZENLETECCredProvider",Microsoft.Win32.RegistryValueKind.String);
                 key.Close();
                 ret = true;
@@ -195,10 +195,10 @@ namespace MIREVIK.CardLogon.CardManage
         public static bool DelValue(string CardNo)
         {
             bool ret = false;
-            Microsoft.Win32.RegistryKey non = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
+            Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
             try
             {
-                Microsoft.Win32.RegistryKey key = non.CreateSubKey(SoftKey);
+                Microsoft.Win32.RegistryKey key = baseKey.CreateSubKey(SoftKey);
                 key.DeleteValue(CardNo);
                 key.Close();
                 ret = true;
@@ -208,15 +208,15 @@ namespace MIREVIK.CardLogon.CardManage
         }
         public static byte[] GetValue(string CardNo)
         {
-            Microsoft.Win32.RegistryKey non = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
+            Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
             try
             {
 
-                Microsoft.Win32.RegistryKey key = non.CreateSubKey(SoftKey);
-                object GetData = key.GetValue(CardNo);
+                Microsoft.Win32.RegistryKey key = baseKey.CreateSubKey(SoftKey);
+                object data = key.GetValue(CardNo);
                 key.Close();
-                if (GetData == null) return null;
-                return (byte[])GetData;
+                if (data == null) return null;
+                return (byte[])data;
             }
             catch 
             {
@@ -229,10 +229,10 @@ namespace MIREVIK.CardLogon.CardManage
         {
             bool ret = false;
 
-            Microsoft.Win32.RegistryKey non = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
+            Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
             try
             {
-                Microsoft.Win32.RegistryKey key = non.CreateSubKey(WinKey);
+                Microsoft.Win32.RegistryKey key = baseKey.CreateSubKey(WinKey);
                 key.SetValue("Edition", Edittion, Microsoft.Win32.RegistryValueKind.DWord);
                 key.SetValue("OutofTime", OutofTime, Microsoft.Win32.RegistryValueKind.DWord);
                 key.SetValue("CardLeave", CardLeave, Microsoft.Win32.RegistryValueKind.DWord);
@@ -245,10 +245,10 @@ namespace MIREVIK.CardLogon.CardManage
         public static void WriteUMonValue(int UMon)
         {
 
-            Microsoft.Win32.RegistryKey non = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
+            Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
             try
             {
-                Microsoft.Win32.RegistryKey key = non.CreateSubKey(WinKey);
+                Microsoft.Win32.RegistryKey key = baseKey.CreateSubKey(WinKey);
                 key.SetValue("UMon", UMon, Microsoft.Win32.RegistryValueKind.DWord);
                 key.Close();
             }
@@ -256,10 +256,10 @@ namespace MIREVIK.CardLogon.CardManage
         }
         public static int GetUMonValue()
         {
-            Microsoft.Win32.RegistryKey non = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
+            Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
             try
             {
-                Microsoft.Win32.RegistryKey key = non.CreateSubKey(WinKey);
+                Microsoft.Win32.RegistryKey key = baseKey.CreateSubKey(WinKey);
                 object data = key.GetValue("UMon");
                 key.Close();
                 return data == null ? 0 : Convert.ToInt32(data);
@@ -273,10 +273,10 @@ namespace MIREVIK.CardLogon.CardManage
         {
             bool ret = false;
 
-            Microsoft.Win32.RegistryKey non = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
+            Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
             try
             {
-                Microsoft.Win32.RegistryKey key = non.CreateSubKey(WinKey);
+                Microsoft.Win32.RegistryKey key = baseKey.CreateSubKey(WinKey);
                 key.SetValue("Edition", Edittion, Microsoft.Win32.RegistryValueKind.DWord);
                 key.Close();
                 ret = true;
@@ -287,11 +287,11 @@ namespace MIREVIK.CardLogon.CardManage
         }
         public static void GetValue(out int OutofTime,out int CardLeave)
         {
-            Microsoft.Win32.RegistryKey non = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
+            Microsoft.Win32.RegistryKey baseKey = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, System.Environment.Is64BitOperatingSystem ? Microsoft.Win32.RegistryView.Registry64 : Microsoft.Win32.RegistryView.Registry32);
             try
             {
 
-                Microsoft.Win32.RegistryKey key = non.CreateSubKey(WinKey);
+                Microsoft.Win32.RegistryKey key = baseKey.CreateSubKey(WinKey);
                 object data=key.GetValue("OutofTime");
                 if(data==null)
                     OutofTime= 0;
