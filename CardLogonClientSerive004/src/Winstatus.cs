@@ -151,8 +151,7 @@ namespace CardLogonClientSerive
             // that native memory.
             WTSINFOEXW wts_session_info_extended =
                 (WTSINFOEXW)Marshal.PtrToStructure(value, typeof(WTSINFOEXW));
-            if (value != IntPtr.Zero)
-                WTSFreeMemory(value);
+            WTSFreeMemory(value);
 
             lg.Add(string.Format("Level={0}",wts_session_info_extended.Level));
             if (wts_session_info_extended.Level == 1)
